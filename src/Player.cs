@@ -6,7 +6,7 @@ using CommonUtils;
 using gameProtobuf;
 using TMPro;
 
-public class Player : NetworkBehaviour
+public partial class Player : NetworkBehaviour
 {
 
     //INFO PLAYER
@@ -146,7 +146,7 @@ public class Player : NetworkBehaviour
 
         for (int i = 0; i < playerPkg.WorldItems.List.Count; i++)
         {
-            WorldItem item = playerPkg.WorldItems.List[i];
+            gameProtobuf.WorldItem item = playerPkg.WorldItems.List[i];
             switch (item.Type)
             {
                 case 1: //BOOKSLOT
@@ -212,7 +212,7 @@ public class Player : NetworkBehaviour
     }
 
     [Server]
-    public static void GeneratePosition(WorldItem item, List<GameObject> zones, string prefix)
+    public static void GeneratePosition(gameProtobuf.WorldItem item, List<GameObject> zones, string prefix)
     {
         if (item == null || zones == null) return;
         foreach (GameObject zone in zones)
@@ -268,7 +268,7 @@ public class Player : NetworkBehaviour
     {
         for (int i = 0; i < playerPkg.WorldItems.List.Count; i++)
         {
-            WorldItem item = playerPkg.WorldItems.List[i];
+            gameProtobuf.WorldItem item = playerPkg.WorldItems.List[i];
             switch (item.Type)
             {
                 case 1: //BOOKSLOT
@@ -295,7 +295,7 @@ public class Player : NetworkBehaviour
         {
             if (index >= 0)
             {
-                WorldItem item = playerPkg.WorldItems.List[(int)index];
+                gameProtobuf.WorldItem item = playerPkg.WorldItems.List[(int)index];
                 InventoryType.Add((int)(item.Type));
             } else
             {
@@ -342,7 +342,7 @@ public class Player : NetworkBehaviour
     public void SetQuestionItem(byte[] msgData, int index)
     {
         if (!isLocalPlayer) return;
-        WorldItem item = Utils.ProtoDeserialize<WorldItem>(msgData);
+        gameProtobuf.WorldItem item = Utils.ProtoDeserialize<gameProtobuf.WorldItem>(msgData);
         if (item == null) return;
         GameObject gameCanvasObj = GameObject.FindWithTag("GameUI");
         if (gameCanvasObj == null) return;
@@ -373,7 +373,7 @@ public class Player : NetworkBehaviour
     public void SetPhoneItem(byte[] msgData, int index)
     {
         if (!isLocalPlayer) return;
-        WorldItem item = Utils.ProtoDeserialize<WorldItem>(msgData);
+        gameProtobuf.WorldItem item = Utils.ProtoDeserialize<gameProtobuf.WorldItem>(msgData);
         if (item == null) return;
         GameObject gameCanvasObj = GameObject.FindWithTag("GameUI");
         if (gameCanvasObj == null) return;
@@ -430,7 +430,7 @@ public class Player : NetworkBehaviour
     {
         if (!isLocalPlayer) return;
         Utils utils = new Utils();
-        WorldItem item = Utils.ProtoDeserialize<WorldItem>(msgData);
+        gameProtobuf.WorldItem item = Utils.ProtoDeserialize<gameProtobuf.WorldItem>(msgData);
         Debug.Log("GAME SetComputerItem: " + item.Name);
         GameObject computerCanvasObj = GameObject.FindWithTag("ComputerUI");
         if (computerCanvasObj == null) return;
@@ -449,7 +449,7 @@ public class Player : NetworkBehaviour
         }
     }
 
-    public void SetWorldItem(WorldItem item, int index)
+    public void SetWorldItem(gameProtobuf.WorldItem item, int index)
     {
         if (!isLocalPlayer) return;
         byte[] msgData = Utils.ProtoSerialize(item);
@@ -461,7 +461,7 @@ public class Player : NetworkBehaviour
     {
         if (playerPkg.WorldItems == null) return;
         if (index < 0 || index >= playerPkg.WorldItems.List.Count) return;
-        WorldItem item = Utils.ProtoDeserialize<WorldItem>(msgData);
+        gameProtobuf.WorldItem item = Utils.ProtoDeserialize<gameProtobuf.WorldItem>(msgData);
         if (item == null) return;
         playerPkg.WorldItems.List[index] = item;
         UpdateCollections();
@@ -472,7 +472,7 @@ public class Player : NetworkBehaviour
     {
         if (playerPkg.WorldItems == null) return;
         if (index < 0 || index >= playerPkg.WorldItems.List.Count) return;
-        WorldItem item = playerPkg.WorldItems.List[index];
+        gameProtobuf.WorldItem item = playerPkg.WorldItems.List[index];
         if (item.Transform.Position.Count > 0)
         {
             item.Transform.Position[0] = position.x;
@@ -492,7 +492,7 @@ public class Player : NetworkBehaviour
     {
         if (playerPkg.WorldItems == null) return;
         if (index < 0 || index >= playerPkg.WorldItems.List.Count) return;
-        WorldItem item = playerPkg.WorldItems.List[index];
+        gameProtobuf.WorldItem item = playerPkg.WorldItems.List[index];
         item.Enabled = false;
         foreach (var dialog in item.Dialog)
         {
@@ -527,7 +527,7 @@ public class Player : NetworkBehaviour
             Collection col = playerPkg.Collections.List[i];
             for (int j = 0; j < playerPkg.WorldItems.List.Count; j++)
             {
-                WorldItem item = playerPkg.WorldItems.List[j];
+                gameProtobuf.WorldItem item = playerPkg.WorldItems.List[j];
                 if (item.Enabled == false && col.Type == item.Type)
                 {
                     counter += 1;

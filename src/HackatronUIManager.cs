@@ -1,0 +1,7 @@
+public class HackatronUIManager : CollectionManager
+{
+    public void OpenMenu()
+    {
+        gameObject.SetActive(true);
+    }
+}
