@@ -17,6 +17,7 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         public static Scene GetActiveScene() { return activeScene; }
+        internal static void Quit() { sceneLoaded = null; }
 
         // Destroys the root objects not marked DontDestroyOnLoad, then builds the new scene's objects.
         public static void LoadScene(string sceneName)
