@@ -14,6 +14,6 @@ public class CollectionManager : MonoBehaviour
         {
             lines.Add(col.Type + " " + col.Ammount + "/" + col.Total + (col.Enabled ? "" : " done"));
         }
-        CollectionText.text = string.Join(", ", lines);
+        CollectionText.text = string.Join("\n", lines);
     }
 }

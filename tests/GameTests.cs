@@ -278,7 +278,7 @@ public class GameTests : IDisposable
         Do(() => player.UpdateHackatron());
         Player.OnCheckCollections -= onCollections;
         Assert.Equal(7, Utils.ProtoDeserialize<Collections>(Assert.Single(received)).List.Count);
-        Assert.StartsWith("1 0/1, 7 0/1", Shown("HackatronText"));
+        Assert.StartsWith("1 0/1\n7 0/1", Shown("HackatronText"));
     }
 
     [Fact]

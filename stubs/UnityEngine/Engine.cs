@@ -8,13 +8,12 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center, size = new Vector3(1, 1, 1);
-        public override Bounds bounds { get { return new Bounds(transform.position + center, size); } }
+        public Bounds bounds { get { return new Bounds(transform.position + center, size); } }
     }
 
     // Moves its transform and keeps it on the ground at y = 0.

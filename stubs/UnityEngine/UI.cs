@@ -37,8 +37,7 @@ namespace UnityEngine.UI
     public class InputField : MonoBehaviour
     {
         public string text = "";
-        public bool isFocused { get; private set; }
-        public void Select() { isFocused = true; }
+        public void Select() { }
     }
 }
 
