@@ -56,11 +56,11 @@ public class ComputerUIManager : MonoBehaviour
 
     private void CheckPassword()
     {
-        Player player = NetworkClient.connection?.identity?.GetComponent<Player>();
-        if (player == null || loginItem == null)
+        if (NetworkClient.connection == null || NetworkClient.connection.identity == null || loginItem == null)
         {
             return;
         }
+        Player player = NetworkClient.connection.identity.GetComponent<Player>();
         if (PasswordInput.text == loginItem.Dialog["password"])
         {
             LoginText.text = "[PASS]";
@@ -75,11 +75,11 @@ public class ComputerUIManager : MonoBehaviour
 
     private void ReportEmail()
     {
-        Player player = NetworkClient.connection?.identity?.GetComponent<Player>();
-        if (player == null || emailItem == null)
+        if (NetworkClient.connection == null || NetworkClient.connection.identity == null || emailItem == null)
         {
             return;
         }
+        Player player = NetworkClient.connection.identity.GetComponent<Player>();
         EmailText.text = "Reported: " + emailItem.Name;
         emailItem.Enabled = false;
         player.SetWorldItem(emailItem, emailIndex);

@@ -47,21 +47,30 @@ public class LogicServer
     void Handle(string path, HttpListenerContext context)
     {
         object reply = null;
-        if (path == "/player/check" || path == "/game/new" || path == "/game/load")
+        switch (path)
         {
-            PlayerData player = Serializer.Deserialize<PlayerData>(context.Request.InputStream);
-            if (path == "/game/new") packages[player.Id] = NewGame(player);
-            reply = packages.GetValueOrDefault(player.Id);
-            if (path == "/player/check" || reply == null) context.Response.StatusCode = reply == null ? 404 : 200;
+            case "/player/check":
+                context.Response.StatusCode = packages.ContainsKey(Serializer.Deserialize<PlayerData>(context.Request.InputStream).Id) ? 200 : 404;
+                break;
+            case "/game/new":
+                PlayerData player = Serializer.Deserialize<PlayerData>(context.Request.InputStream);
+                reply = packages[player.Id] = NewGame(player);
+                break;
+            case "/game/load":
+                reply = packages.GetValueOrDefault(Serializer.Deserialize<PlayerData>(context.Request.InputStream).Id);
+                if (reply == null) context.Response.StatusCode = 404;
+                break;
+            case "/game/save":
+            case "/collections":
+                PlayerPackage package = Serializer.Deserialize<PlayerPackage>(context.Request.InputStream);
+                packages[package.PlayerData.Id] = package;
+                if (path == "/collections") reply = package.Collections;
+                break;
+            default:
+                context.Response.StatusCode = 404;
+                break;
         }
-        else if (path == "/game/save" || path == "/collections")
-        {
-            PlayerPackage package = Serializer.Deserialize<PlayerPackage>(context.Request.InputStream);
-            packages[package.PlayerData.Id] = package;
-            if (path == "/collections") reply = package.Collections;
-        }
-        else context.Response.StatusCode = 404;
-        if (reply != null && path != "/player/check") Serializer.NonGeneric.Serialize(context.Response.OutputStream, reply);
+        if (reply != null) Serializer.NonGeneric.Serialize(context.Response.OutputStream, reply);
     }
 
     // The new game's content: placed items for the Office floor, desk items, one collection per item type.
