@@ -99,8 +99,8 @@ public static class Example
         manager.m_ClientText = Add<Text>("ClientText", network);
         GameObject office = Make("InternalZones_Office", Make("InternalZones", network));
         BoxCollider floor = Add<BoxCollider>("Floor", office);
-        floor.transform.position = new Vector3(30, 0, 30);
-        floor.size = new Vector3(40, 0, 40);
+        floor.transform.position = new Vector3(60, 0, 60);
+        floor.size = new Vector3(100, 0, 100);
         manager.InternalZones = new List<GameObject> { office };
 
         manager.playerPrefab = EngineHost.MakePrefab(new GameObject("Player"));

@@ -125,11 +125,9 @@ public class GameTests : IDisposable
     {
         Host("Ann", "1");
         List<string> received = new List<string>();
-        Action<Player, string> onMessage = (from, message) => received.Add(message);
-        Player.OnMessage += onMessage;
+        Player.OnMessage += (from, message) => received.Add(message);
         player.CmdSend("  hello  ");
         player.CmdSend("   ");
-        Player.OnMessage -= onMessage;
         Assert.Equal(new[] { "hello" }, received);
     }
 
@@ -138,12 +136,10 @@ public class GameTests : IDisposable
     {
         Host("Ann", Guid.NewGuid().ToString());
         List<bool> checks = new List<bool>();
-        Action<Player, bool> onCheck = (from, exists) => checks.Add(exists);
-        Player.OnCheck += onCheck;
+        Player.OnCheck += (from, exists) => checks.Add(exists);
         Do(() => player.CheckPlayerExists());
         Do(() => player.CreateNewGame());
         Do(() => player.CheckPlayerExists());
-        Player.OnCheck -= onCheck;
         Assert.Equal(new[] { false, true }, checks);
         Bounds floor = GameObject.Find("Floor").GetComponent<BoxCollider>().bounds;
         List<gameProtobuf.WorldItem> placed = player.playerPkg.WorldItems.List.FindAll(item => item.TargetName != null);
@@ -246,10 +242,8 @@ public class GameTests : IDisposable
         Host("Ann", id);
         List<bool> saves = new List<bool>();
         List<byte[]> loads = new List<byte[]>();
-        Action<Player, bool> onSave = (from, saved) => saves.Add(saved);
-        Action<byte[]> onLoad = data => loads.Add(data);
-        Player.OnSaveGame += onSave;
-        Player.OnLoadGame += onLoad;
+        Player.OnSaveGame += (from, saved) => saves.Add(saved);
+        Player.OnLoadGame += data => loads.Add(data);
         Do(() => player.LoadGame());
         Do(() => player.SaveGame("Menu", Vector3.zero));
         Do(() => player.CreateNewGame());
@@ -258,8 +252,6 @@ public class GameTests : IDisposable
         Dispose();
         Host("Ann", id);
         Do(() => player.LoadGame());
-        Player.OnSaveGame -= onSave;
-        Player.OnLoadGame -= onLoad;
         Assert.Equal(new[] { false, true }, saves);
         PlayerData loaded = Utils.ProtoDeserialize<PlayerData>(Assert.Single(loads));
         Assert.Equal("Office", loaded.Transform.CurrentScene);
@@ -273,10 +265,8 @@ public class GameTests : IDisposable
     {
         NewGameInOffice();
         List<byte[]> received = new List<byte[]>();
-        Action<byte[]> onCollections = data => received.Add(data);
-        Player.OnCheckCollections += onCollections;
+        Player.OnCheckCollections += data => received.Add(data);
         Do(() => player.UpdateHackatron());
-        Player.OnCheckCollections -= onCollections;
         Assert.Equal(7, Utils.ProtoDeserialize<Collections>(Assert.Single(received)).List.Count);
         Assert.StartsWith("1 0/1\n7 0/1", Shown("HackatronText"));
     }
