@@ -44,23 +44,22 @@ namespace CommonUtils
 
         public void CheckPlayer(Player player, PlayerData data)
         {
-            player.StartCoroutine(Post("/player/check", ProtoSerialize(data), request =>
+            player.StartCoroutine(Post("/player/check", ProtoSerialize(data), reply =>
             {
-                player.playerExists = request.result == UnityWebRequest.Result.Success;
-                player.CheckReceive(player.playerExists);
+                player.playerExists = true;
+                player.CheckReceive(true);
+            }, () =>
+            {
+                player.playerExists = false;
+                player.CheckReceive(false);
             }));
         }
 
         public void NewGame(Player player, PlayerData data)
         {
-            player.StartCoroutine(Post("/game/new", ProtoSerialize(data), request =>
+            player.StartCoroutine(Post("/game/new", ProtoSerialize(data), reply =>
             {
-                if (request.result != UnityWebRequest.Result.Success)
-                {
-                    Debug.Log("NewGame: " + request.error);
-                    return;
-                }
-                player.playerPkg = ProtoDeserialize<PlayerPackage>(request.downloadHandler.data);
+                player.playerPkg = ProtoDeserialize<PlayerPackage>(reply);
                 player.InitNewGame();
                 player.CreateNewGameReceive();
             }));
@@ -68,14 +67,9 @@ namespace CommonUtils
 
         public void LoadGame(Player player, PlayerData data)
         {
-            player.StartCoroutine(Post("/game/load", ProtoSerialize(data), request =>
+            player.StartCoroutine(Post("/game/load", ProtoSerialize(data), reply =>
             {
-                if (request.result != UnityWebRequest.Result.Success)
-                {
-                    Debug.Log("LoadGame: " + request.error);
-                    return;
-                }
-                player.playerPkg = ProtoDeserialize<PlayerPackage>(request.downloadHandler.data);
+                player.playerPkg = ProtoDeserialize<PlayerPackage>(reply);
                 player.InitLoadGame();
                 player.LoadGameReceive(ProtoSerialize(player.playerPkg.PlayerData));
             }));
@@ -88,33 +82,31 @@ namespace CommonUtils
                 player.SaveGameReceive(false);
                 return;
             }
-            player.StartCoroutine(Post("/game/save", ProtoSerialize(player.playerPkg), request =>
-            {
-                player.SaveGameReceive(request.result == UnityWebRequest.Result.Success);
-            }));
+            player.StartCoroutine(Post("/game/save", ProtoSerialize(player.playerPkg), reply => player.SaveGameReceive(true), () => player.SaveGameReceive(false)));
         }
 
         public void CheckCollections(Player player)
         {
-            player.StartCoroutine(Post("/collections", ProtoSerialize(player.playerPkg), request =>
-            {
-                if (request.result != UnityWebRequest.Result.Success)
-                {
-                    Debug.Log("CheckCollections: " + request.error);
-                    return;
-                }
-                player.CheckCollectionsReceive(request.downloadHandler.data);
-            }));
+            player.StartCoroutine(Post("/collections", ProtoSerialize(player.playerPkg), reply => player.CheckCollectionsReceive(reply)));
         }
 
-        private IEnumerator Post(string path, byte[] body, Action<UnityWebRequest> onDone)
+        // POSTs a protobuf body to the logic server; a failed request (an error or a status other than 2xx) is logged.
+        private IEnumerator Post(string path, byte[] body, Action<byte[]> onSuccess, Action onFailure = null)
         {
             UnityWebRequest request = new UnityWebRequest(GameLogicServer + path, "POST");
             request.uploadHandler = new UploadHandlerRaw(body);
             request.downloadHandler = new DownloadHandlerBuffer();
             request.certificateHandler = new AcceptAllCertificatesSignedWithASpecificPublicKey();
             yield return request.SendWebRequest();
-            onDone(request);
+            if (request.result == UnityWebRequest.Result.Success)
+            {
+                onSuccess(request.downloadHandler.data);
+            }
+            else
+            {
+                Debug.Log(path + ": " + request.error);
+                onFailure?.Invoke();
+            }
         }
     }
 }

@@ -26,14 +26,13 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
+        public enum Result { Success, ConnectionError, ProtocolError }
 
         public string url, method;
         public UploadHandlerRaw uploadHandler;
         public DownloadHandlerBuffer downloadHandler;
         public CertificateHandler certificateHandler;
         public Result result { get; private set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -56,11 +55,10 @@ namespace UnityEngine.Networking
             try
             {
                 HttpResponseMessage response = await client.SendAsync(request);
-                responseCode = (long)response.StatusCode;
                 byte[] data = await response.Content.ReadAsByteArrayAsync();
                 if (downloadHandler != null) downloadHandler.data = data;
                 result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (HttpRequestException e)
             {
