@@ -473,6 +473,7 @@ public partial class Player : NetworkBehaviour
         if (playerPkg.WorldItems == null) return;
         if (index < 0 || index >= playerPkg.WorldItems.List.Count) return;
         gameProtobuf.WorldItem item = playerPkg.WorldItems.List[index];
+        item.Transform.CurrentScene = scene;
         if (item.Transform.Position.Count > 0)
         {
             item.Transform.Position[0] = position.x;

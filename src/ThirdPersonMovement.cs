@@ -49,7 +49,7 @@ public class ThirdPersonMovement : MonoBehaviour
         if(sceneChangerObject != null)
         {
             Instance.sceneChanger = sceneChangerObject.GetComponent<SceneChanger>();
-            Instance.sceneChanger.SpawnEvent += this.SetSpawnPoint;
+            Instance.sceneChanger.SpawnEvent += Instance.SetSpawnPoint;
         }
         PlayerSpawned = false;
     }

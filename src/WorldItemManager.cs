@@ -81,6 +81,9 @@ public class WorldItemManager : MonoBehaviour
     void OnEnable() {
         SceneManager.sceneLoaded += WolrdItemOnSceneLoaded;
     }
+    void OnDisable() {
+        SceneManager.sceneLoaded -= WolrdItemOnSceneLoaded;
+    }
     void WolrdItemOnSceneLoaded(Scene scene, LoadSceneMode mode) {
         // do not update if not the client user
         if (NetworkClient.connection == null || NetworkClient.connection.identity == null)

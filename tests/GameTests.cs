@@ -158,6 +158,9 @@ public class GameTests : IDisposable
         Assert.Equal("(3.00, 0.00, 4.00)", ThirdPersonMovement.Instance.transform.position.ToString());
         Assert.Equal(new List<double> { usb.transform.position.x, usb.transform.position.y, usb.transform.position.z }, player.playerPkg.WorldItems.List[0].Transform.Position);
         Assert.Null(GameObject.FindWithTag("InstanceWorldItems").GetComponentInChildren<WorldItem>());
+        Do(() => GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>().ChangeScene("OfficeLobby", Vector3.zero));
+        Do(() => GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>().ChangeScene("Menu", Vector3.zero));
+        Assert.Equal("OfficeLobby", player.playerPkg.WorldItems.List[0].Transform.CurrentScene);
     }
 
     [Fact]
