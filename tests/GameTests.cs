@@ -151,15 +151,16 @@ public class GameTests : IDisposable
     public void SceneChangeInstantiatesItemsAndSavesTheirPositions()
     {
         NewGameInOffice();
+        SceneChanger changer = GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>();
         WorldItem usb = Item(1);
         Assert.Equal(4, GameObject.FindWithTag("InstanceWorldItems").GetComponentsInChildren<WorldItem>(false).Length);
         Assert.Equal(0, usb.ItemIndex);
-        Do(() => GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>().ChangeScene("Menu", new Vector3(3, 0, 4)));
+        Do(() => changer.ChangeScene("Menu", new Vector3(3, 0, 4)));
         Assert.Equal("(3.00, 0.00, 4.00)", ThirdPersonMovement.Instance.transform.position.ToString());
         Assert.Equal(new List<double> { usb.transform.position.x, usb.transform.position.y, usb.transform.position.z }, player.playerPkg.WorldItems.List[0].Transform.Position);
         Assert.Null(GameObject.FindWithTag("InstanceWorldItems").GetComponentInChildren<WorldItem>());
-        Do(() => GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>().ChangeScene("OfficeLobby", Vector3.zero));
-        Do(() => GameObject.FindWithTag("SceneChanger").GetComponent<SceneChanger>().ChangeScene("Menu", Vector3.zero));
+        Do(() => changer.ChangeScene("OfficeLobby", Vector3.zero));
+        Do(() => changer.ChangeScene("Menu", Vector3.zero));
         Assert.Equal("OfficeLobby", player.playerPkg.WorldItems.List[0].Transform.CurrentScene);
     }
 
