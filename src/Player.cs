@@ -429,7 +429,6 @@ public partial class Player : NetworkBehaviour
     public void SetComputerItem(byte[] msgData, int index)
     {
         if (!isLocalPlayer) return;
-        Utils utils = new Utils();
         gameProtobuf.WorldItem item = Utils.ProtoDeserialize<gameProtobuf.WorldItem>(msgData);
         Debug.Log("GAME SetComputerItem: " + item.Name);
         GameObject computerCanvasObj = GameObject.FindWithTag("ComputerUI");
