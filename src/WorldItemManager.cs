@@ -16,7 +16,7 @@ public class WorldItemManager : MonoBehaviour
     public GameObject prefabQuestObject;
     public GameObject prefabPhoneTriggerObject;
     public PrefabMap[] prefabMapping;
-    public List<WorldItemState> wordItemStates = new List<WorldItemState>();
+    public List<WorldItemState> worldItemStates = new List<WorldItemState>();
     [System.Serializable]
     public struct WorldItemState
     {
@@ -79,12 +79,12 @@ public class WorldItemManager : MonoBehaviour
         };
     }
     void OnEnable() {
-        SceneManager.sceneLoaded += WolrdItemOnSceneLoaded;
+        SceneManager.sceneLoaded += WorldItemOnSceneLoaded;
     }
     void OnDisable() {
-        SceneManager.sceneLoaded -= WolrdItemOnSceneLoaded;
+        SceneManager.sceneLoaded -= WorldItemOnSceneLoaded;
     }
-    void WolrdItemOnSceneLoaded(Scene scene, LoadSceneMode mode) {
+    void WorldItemOnSceneLoaded(Scene scene, LoadSceneMode mode) {
         // do not update if not the client user
         if (NetworkClient.connection == null || NetworkClient.connection.identity == null)
         {
@@ -110,9 +110,9 @@ public class WorldItemManager : MonoBehaviour
     {
         // clear the current scene from our state
         string activeScene = SceneManager.GetActiveScene().name;
-        for(int i = wordItemStates.Count - 1; i >= 0; i--) {
-            if(activeScene.Contains(wordItemStates[i].Scene)) {
-                wordItemStates.RemoveAt(i);
+        for(int i = worldItemStates.Count - 1; i >= 0; i--) {
+            if(activeScene.Contains(worldItemStates[i].Scene)) {
+                worldItemStates.RemoveAt(i);
             }
         }
 
@@ -160,19 +160,19 @@ public class WorldItemManager : MonoBehaviour
             return;
         }
         string activeScene = SceneManager.GetActiveScene().name;
-        for (int i = 0; i < wordItemStates.Count; i++)
+        for (int i = 0; i < worldItemStates.Count; i++)
         {
-            if (activeScene.Contains(wordItemStates[i].Scene))
+            if (activeScene.Contains(worldItemStates[i].Scene))
             {
                 // some items are not in the same scene as their origin
-                WorldItemState state = wordItemStates[i];
+                WorldItemState state = worldItemStates[i];
                 state.Scene = activeScene;
-                wordItemStates[i] = state;
-                GameObject prefabMap = LookupPrefab(wordItemStates[i].Kind);
-                if (prefabMap != null)
+                worldItemStates[i] = state;
+                GameObject prefab = LookupPrefab(worldItemStates[i].Kind);
+                if (prefab != null)
                 {
-                    GameObject go = (GameObject)Instantiate(prefabMap, wordItemStates[i].position, wordItemStates[i].rotation);
-                    go.transform.localScale = wordItemStates[i].localScale;
+                    GameObject go = Instantiate(prefab, worldItemStates[i].position, worldItemStates[i].rotation);
+                    go.transform.localScale = worldItemStates[i].localScale;
                     WorldItem wi = go.GetComponent<WorldItem>();
                     if(wi != null) {
                         wi.ItemIndex = state.index;
@@ -227,7 +227,7 @@ public class WorldItemManager : MonoBehaviour
             if(wi != null)
             {
                 // Get the object type here
-                wordItemStates.Add(new WorldItemState(wi.ItemKind, currentScene, child.position, child.rotation, child.localScale, wi.ItemIndex, wi.isWorldItem));
+                worldItemStates.Add(new WorldItemState(wi.ItemKind, currentScene, child.position, child.rotation, child.localScale, wi.ItemIndex, wi.isWorldItem));
                 if (wi.isWorldItem)
                 {
                     player.UpdateWorldItemByIndex(wi.ItemIndex, currentScene, child.position);
@@ -254,7 +254,7 @@ public class WorldItemManager : MonoBehaviour
 
         Debug.Log("WORLDITEMMANAGER ADDTIEM " + index);
         PrefabMap prefabMap = LookupPrefabMap(type);
-        wordItemStates.Add(new WorldItemState(type, scene, position, prefabMap.Prefab.transform.rotation, prefabMap.Prefab.transform.localScale, index, true));
+        worldItemStates.Add(new WorldItemState(type, scene, position, prefabMap.Prefab.transform.rotation, prefabMap.Prefab.transform.localScale, index, true));
     }
     public void ClearItems() {
         // do not update if not the client user
@@ -270,6 +270,6 @@ public class WorldItemManager : MonoBehaviour
         if (!player.isLocalPlayer) {
             return;
         }
-        wordItemStates.Clear();
+        worldItemStates.Clear();
     }
 }

@@ -143,7 +143,7 @@ public class GameTests : IDisposable
         Bounds floor = GameObject.Find("Floor").GetComponent<BoxCollider>().bounds;
         List<gameProtobuf.WorldItem> placed = player.playerPkg.WorldItems.List.FindAll(item => item.TargetName != null);
         Assert.All(placed, item => Assert.True(item.HasCoords && floor.Contains(new Vector3((float)item.Transform.Position[0], (float)item.Transform.Position[1], (float)item.Transform.Position[2]))));
-        Assert.Equal(placed.Count, WorldItemManager.Instance.wordItemStates.Count);
+        Assert.Equal(placed.Count, WorldItemManager.Instance.worldItemStates.Count);
         Assert.Contains("8 0/1", Shown("CollectionText"));
     }
 
@@ -259,7 +259,7 @@ public class GameTests : IDisposable
         PlayerData loaded = Utils.ProtoDeserialize<PlayerData>(Assert.Single(loads));
         Assert.Equal("Office", loaded.Transform.CurrentScene);
         Assert.Equal(new List<double> { 1, 0, 2 }, loaded.Transform.Position);
-        Assert.Equal(4, WorldItemManager.Instance.wordItemStates.Count);
+        Assert.Equal(4, WorldItemManager.Instance.worldItemStates.Count);
         Assert.Equal("Items 2/6: 1, 3", Shown("InventoryText"));
     }
 
